@@ -46,6 +46,7 @@ public class ActionPointUI : MonoBehaviour
         }
         if (cureStorage)
         {
+            cureStorage.value = Ambulance.singleton.HasCure ? 1 : 0;
         }
         
         if (turnCounter)

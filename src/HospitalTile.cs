@@ -9,10 +9,4 @@ public class HospitalTile : Tile
         // The last hospital tile to wake becomes the singleton.
         singleton = this;
     }
-
-    // Update is called once per frame
-    void Update()
-    {
-        
-    }
 }
