@@ -20,10 +20,10 @@ public static class Program
     static GameManager gameManager;
     static Board board;
     static Ambulance ambulance;
-    static SceneManager menu;
-    static TextMeshProUGUI pointsText, turnText, scoreHud, scoreText;
-    static Image fill;
-    static StorageIcon vaccineStorage, treatmentStorage, cureStorage;
+    public static SceneManager menu;
+    public static TextMeshProUGUI pointsText, turnText, scoreHud, scoreText;
+    public static Image fill;
+    public static StorageIcon vaccineStorage, treatmentStorage, cureStorage;
 
     public static void Main(string[] args)
     {
