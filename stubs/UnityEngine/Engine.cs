@@ -28,7 +28,6 @@ namespace UnityEngine
 
         class Routine
         {
-            public MonoBehaviour owner;
             public IEnumerator body;
             public int frame;
             public float resumeAt;
@@ -69,11 +68,7 @@ namespace UnityEngine
             }
             foreach (Routine r in routines.ToArray())
             {
-                if (!r.owner)
-                {
-                    routines.Remove(r);
-                }
-                else if (r.frame < frameCount && Time.time >= r.resumeAt)
+                if (r.frame < frameCount && Time.time >= r.resumeAt)
                 {
                     Step(r);
                 }
@@ -145,9 +140,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
+        internal static void StartCoroutine(IEnumerator body)
         {
-            var routine = new Routine { owner = owner, body = body };
+            var routine = new Routine { body = body };
             routines.Add(routine);
             Step(routine);
         }
