@@ -27,9 +27,9 @@ public class ActionPointUI : MonoBehaviour
     {
         // Remaining budget is the max minus the cost of the currently planned queue, so a full
         // 10-point plan shows 0 and an empty fill.
-        int actionCost = Ambulance.singleton.maxActionCost - Ambulance.singleton.currentActionCost;
-        float value = (float)actionCost / Ambulance.singleton.maxActionCost;
-        textbox.text = (Ambulance.singleton.maxActionCost - Ambulance.singleton.currentActionCost).ToString();
+        int remainingPoints = Ambulance.singleton.maxActionCost - Ambulance.singleton.currentActionCost;
+        float value = (float)remainingPoints / Ambulance.singleton.maxActionCost;
+        textbox.text = remainingPoints.ToString();
         // Only the fill bar eases toward the target; the colour and the number jump straight to
         // the true value.
         currentValue = Mathf.Lerp(currentValue, value, Time.deltaTime*10);
