@@ -94,14 +94,14 @@ public class VirusManager : MonoBehaviour
                 t.scouted = true;
             }
 
-            foreach (Vector2Int selected in directions)
+            foreach (Vector2Int direction in directions)
             {
-                Vector2Int add = new Vector2Int(selected.x + t.xPosition, selected.y + t.yPosition);
-                if(Board.singleton == null || add.x < 0 || add.y < 0 || add.x >= Board.singleton.xSize || add.y >= Board.singleton.ySize)
+                Vector2Int neighbour = new Vector2Int(direction.x + t.xPosition, direction.y + t.yPosition);
+                if(Board.singleton == null || neighbour.x < 0 || neighbour.y < 0 || neighbour.x >= Board.singleton.xSize || neighbour.y >= Board.singleton.ySize)
                 {
                     continue;
                 }
-                Tile adjacent = Board.singleton.grid[add.x, add.y];
+                Tile adjacent = Board.singleton.grid[neighbour.x, neighbour.y];
                 
                 // Chance per neighbour is spreadRate times the neighbour's infectRate, e.g. 0.5 ×
                 // 1.0 gives 50%.
