@@ -18,7 +18,7 @@ public class GraphicObject : MonoBehaviour
             transform.position = Vector3.MoveTowards(transform.position, targetObject.transform.position, Time.deltaTime * moveSpeed);
             if (Vector3.Distance(transform.position, targetObject.position) > 0.1f)
             {
-                transform.forward = Vector3.Lerp(transform.forward, targetObject.transform.position - transform.position, Time.deltaTime * 10);
+                transform.forward = Vector3.Lerp(transform.forward, targetObject.transform.position - transform.position, Time.deltaTime * turnSpeed);
             }
         }
     }
